@@ -81,9 +81,9 @@ public struct TimeDuration : INullable, IBinarySerialize
 			} 
 			// This undoes the offset that Write adds, choosing the branch by which half of the
 			// range the stored value falls in.
-			if(val >= ulong.MaxValue/2)
+			if(val > ulong.MaxValue/2)
 			{
-				l = (long)val-long.MaxValue;
+				l = (long)val-long.MaxValue-1;
 			}
 			else
 			{
@@ -102,12 +102,11 @@ public struct TimeDuration : INullable, IBinarySerialize
 			long l  = timeSpan.Ticks;
 			ulong val = 0;
 			// Ticks are shifted into unsigned space so that negative spans encode below positive
-			// ones. For example, 5 ticks becomes 5 + ulong.MaxValue/2, and -2 ticks becomes 2^63 -
-			// 2.
+			// ones. For example, 5 ticks becomes 2^63 + 5, and -2 ticks becomes 2^63 - 2.
 			if(l>=0)
 			{
 				val = (ulong)l;
-				val += ulong.MaxValue/2;
+				val += ulong.MaxValue/2 + 1;
 			}
 			else
 			{
