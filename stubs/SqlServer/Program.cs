@@ -111,8 +111,11 @@ class SqlServer
                     else if (type == 0x10)
                         Send(stream, Login());
                     else if (type == 0x01)
-                        Send(stream, Query(Encoding.Unicode.GetString(message, BitConverter.ToInt32(message, 0),
-                            message.Length - BitConverter.ToInt32(message, 0))));
+                    {
+                        // The SQL text follows ALL_HEADERS, whose first 4 bytes are its length.
+                        int headers = BitConverter.ToInt32(message, 0);
+                        Send(stream, Query(Encoding.Unicode.GetString(message, headers, message.Length - headers)));
+                    }
                     else
                         throw new NotSupportedException("TDS message type " + type);
                 }
