@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Runs CMD... beside stubs/SqlServer, the SQL Server stand-in serving 002_DurationClient/test1.sql on
+# Runs CMD... beside stubs/SqlServer, the SQL Server stand-in serving DurationClient/test1.sql on
 # 127.0.0.1:1433, with Windows sign-in from a Kerberos realm of Debian's krb5 packages on loopback,
 # set up in a temporary folder. Exits with CMD's status.
 set -euo pipefail
@@ -28,7 +28,7 @@ kadmin.local -r $realm -q "addprinc -pw pw $(whoami)" >/dev/null 2>&1
 kadmin.local -r $realm -q "addprinc -randkey MSSQLSvc/localhost" >/dev/null 2>&1
 krb5kdc -r $realm -P "$dir/kdc.pid"
 echo pw | kinit "$(whoami)" >/dev/null
-mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe 002_DurationClient/test1.sql &
+mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe DurationClient/test1.sql &
 server=$!
 until (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null; do kill -0 $server; sleep 0.2; done
 set +e

@@ -6,7 +6,7 @@ public class DurationClientTests
     [Fact]
     public void PrintsTheNonNullRowsOfTest1ThreeWays()
     {
-        var lines = Programs.Run("002_DurationClient/bin/Debug/net48/DurationClient.exe", "--interpreter").Split('\n');
+        var lines = Programs.Run("DurationClient/bin/Debug/net48/DurationClient.exe", "--interpreter").Split('\n');
         Assert.Equal(new[]
         {
             "1.02:03:04", "-00:10:30",

@@ -1,5 +1,5 @@
 // A stand-in for SQL Server, which can't be had here; not SQL Server itself. It runs a schema file
-// such as 002_DurationClient/test1.sql as SQL Server would for a user-defined type, then answers
+// such as DurationClient/test1.sql as SQL Server would for a user-defined type, then answers
 // DurationClient's two queries over TDS on 127.0.0.1:1433. It does not check the sign-in token.
 using System;
 using System.Collections.Generic;

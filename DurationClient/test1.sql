@@ -1,6 +1,6 @@
 -- Database test1 for DurationClient: the Duration assembly, its TimeDuration type, table
 -- Durations and a few sample rows. Run from the repository root after the build.
-create assembly Duration from '001_part/bin/Debug/net48/Duration.dll'
+create assembly Duration from 'Duration/bin/Debug/net48/Duration.dll'
 go
 create type TimeDuration external name Duration.[TimeDuration]
 go
