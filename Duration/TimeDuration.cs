@@ -69,10 +69,10 @@ public struct TimeDuration : INullable, IBinarySerialize
 	public void Read (BinaryReader r)
 	{
 		byte b = r.ReadByte();
-		notNull = b==0 ? false: true;
+		notNull = b != 0;
 		if(notNull)
 		{
-			long l = 0;
+			long ticks = 0;
 			ulong val = 0;
 			for (int i = 7; i >= 0; i--)
 			{
@@ -83,15 +83,15 @@ public struct TimeDuration : INullable, IBinarySerialize
 			// range the stored value falls in.
 			if(val > ulong.MaxValue/2)
 			{
-				l = (long)val-long.MaxValue-1;
+				ticks = (long)val-long.MaxValue-1;
 			}
 			else
 			{
-				l = (long)val;
-				l += long.MinValue;
+				ticks = (long)val;
+				ticks += long.MinValue;
 			}
 			
-			timeSpan = new TimeSpan(l);
+			timeSpan = new TimeSpan(ticks);
 		}
 	}
 	public void Write (BinaryWriter w)
@@ -99,18 +99,18 @@ public struct TimeDuration : INullable, IBinarySerialize
 		if(notNull)
 		{
 			w.Write((byte)1);
-			long l  = timeSpan.Ticks;
+			long ticks = timeSpan.Ticks;
 			ulong val = 0;
 			// Ticks are shifted into unsigned space so that negative spans encode below positive
 			// ones. For example, 5 ticks becomes 2^63 + 5, and -2 ticks becomes 2^63 - 2.
-			if(l>=0)
+			if(ticks>=0)
 			{
-				val = (ulong)l;
+				val = (ulong)ticks;
 				val += ulong.MaxValue/2 + 1;
 			}
 			else
 			{
-				val = (ulong) (l - long.MinValue);
+				val = (ulong) (ticks - long.MinValue);
 				
 			}
 			// Bytes are written most significant first, so comparing the stored bytes in order
