@@ -33,8 +33,7 @@ namespace DurationClient
                     // makes this cast throw.
                     var assemblyImage = (byte[])cmd.ExecuteScalar();
 
-                    var asm = System.Reflection.Assembly.Load(assemblyImage);
-                    return asm;
+                    return Assembly.Load(assemblyImage);
                 }
             }
 
@@ -120,11 +119,11 @@ namespace DurationClient
                 Console.WriteLine(dtmp);
 
                 // "1" parses as one day, so the sum is 6 days 6:07:08.
-                var prod = (TimeDuration)((TimeSpan)dtmp + TimeSpan.Parse("1"));
-                Console.WriteLine(prod);
+                var sum = (TimeDuration)(dtmp + TimeSpan.Parse("1"));
+                Console.WriteLine(sum);
                 
-                var pspan = (TimeSpan)prod;
-                Console.WriteLine(pspan);
+                var sumSpan = (TimeSpan)sum;
+                Console.WriteLine(sumSpan);
             }
 
 

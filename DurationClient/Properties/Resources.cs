@@ -18,11 +18,9 @@ namespace DurationClient.Properties {
                 // Created on first access without a lock; concurrent first calls may each build a
                 // manager, and the last assignment is the one kept.
                 if ((_resMgr == null)) {
-                    global::System.Resources.ResourceManager _tempManager;
                     // The base name "Resources" must match the embedded resource name in this
                     // assembly, or lookups find nothing.
-                    _tempManager = new global::System.Resources.ResourceManager("Resources", typeof(Resources).Assembly);
-                    _resMgr = _tempManager;
+                    _resMgr = new global::System.Resources.ResourceManager("Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }
