@@ -23,12 +23,12 @@ namespace TimeSpanTest
             Console.WriteLine(ts);
 
             TimeDuration td = new TimeDuration();
-            // Round-trips through TimeDuration's explicit conversions; 2 days 3:04:05 should print
+            // Round-trips through TimeDuration's implicit conversions; 2 days 3:04:05 should print
             // back unchanged if they keep full precision.
-            td = (TimeDuration)new TimeSpan(2, 3, 4, 5);
+            td = new TimeSpan(2, 3, 4, 5);
             Console.WriteLine(td);
 
-            ts = (TimeSpan)td;
+            ts = td;
             Console.WriteLine(ts);
 
             Console.WriteLine(new TimeSpan());
